@@ -1234,7 +1234,7 @@ namespace GzManager
         /// </summary>
         private string getCustomerCode(string filename)
 			{
-			// Takes the text between the first underscore found at or after index PREFIX.Length
+			// Takes the text between the prefix's own underscore, at index PREFIX.Length - 1,
 			// and the next underscore after it. If either underscore is missing, it returns an
 			// empty string. Any exception is logged and also gives an empty string, so callers
 			// must allow an empty customer code.
@@ -1242,9 +1242,8 @@ namespace GzManager
 			try
 				{
 				filename = System.IO.Path.GetFileName(filename);
-				// The search starts at PREFIX.Length, the length of "sblocco_", so it begins just
-				// past that prefix's own underscore.
-				int start = filename.IndexOf("_", PREFIX.Length);
+				// The search starts at PREFIX.Length - 1, the prefix's own underscore.
+				int start = filename.IndexOf("_", PREFIX.Length - 1);
 				if (start > 0)
 					{
 					int end = filename.IndexOf("_", start+1);

@@ -263,7 +263,7 @@ namespace GzManager
                     listLevelGzip(pathToZip, GzipType.Complete);
 
                     // If the archive has no entry of the wanted type, _dataGzip stays null and
-                    // this line throws. The exception is caught below and the result is Ok.
+                    // this line throws. The exception is caught below and the result is BadLevel.
                     if (_dataGzip.GetLength(0) >= 1)
                     {
                         string testlevel = _dataGzip[0, 1];
@@ -311,6 +311,7 @@ namespace GzManager
             catch(Exception e)
             {
                 utilityHelper.logApplication("checkValidityGZip()\n" +  e.ToString());
+                returnValue = ErrorCode.BadLevel;
             }
 
             return returnValue;

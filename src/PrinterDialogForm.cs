@@ -158,6 +158,7 @@ namespace GzManager
             this.btnCancel.Size = new System.Drawing.Size(104, 24);
             this.btnCancel.TabIndex = 2;
             this.btnCancel.Text = "Annulla";
+            this.btnCancel.CausesValidation = false;
             this.btnCancel.Click += new System.EventHandler(this.btnCancel_Click);
          
             this.AutoScaleBaseSize = new System.Drawing.Size(5, 13);
@@ -220,7 +221,6 @@ namespace GzManager
                 // SelectedItem is null if no default printer matched an installed one, which makes
                 // ToString throw here.
                 PrinterSelected = cmbPrinter.SelectedItem.ToString();
-                // An empty text box passes validation but makes Convert.ToInt32 throw here.
                 NumberOfCopies  = Convert.ToInt32(txtNumCopies.Text);
 
                 this.DialogResult = DialogResult.OK;
@@ -237,7 +237,7 @@ namespace GzManager
     }
 
     /// <summary>
-    /// A text box that refuses to lose focus while its text is not an int; empty text is allowed.
+    /// A text box that refuses to lose focus while its text is not an int, empty text included.
     /// </summary>
     internal class NumberBox : TextBox
     {
@@ -257,8 +257,7 @@ namespace GzManager
         {
             try 
             {
-                if(Text!="" )
-                    int.Parse( Text );
+                int.Parse( Text );
             } 
             catch (Exception) 
             {
