@@ -33,7 +33,7 @@ namespace GzManager.Tests
         /// </summary>
         static TestKit()
         {
-            mono_runtime_set_main_args(1, new string[] { Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "GzManager.exe") });
+            mono_runtime_set_main_args(1, new string[] { typeof(GzForm).Assembly.Location });
         }
 
         public static string NewFolder()
