@@ -92,7 +92,7 @@ namespace GzManager.Tests
         }
 
         [Fact]
-        public void PrinterDialogRefusesAnEmptyCopiesBox()
+        public void PrinterDialogRefusesAnEmptyCopiesBoxButNotAnnulla()
         {
             using (PrinterDialogForm dialog = new PrinterDialogForm())
             {
@@ -104,7 +104,9 @@ namespace GzManager.Tests
                     form.BeginInvoke((MethodInvoker)delegate
                     {
                         Find<Button>(form, "Stampa").Select();
-                        form.BeginInvoke((MethodInvoker)delegate { Find<Button>(form, "Annulla").PerformClick(); });
+                        Button cancel = Find<Button>(form, "Annulla");
+                        cancel.Select();
+                        cancel.PerformClick();
                     });
                 };
 

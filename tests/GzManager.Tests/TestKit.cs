@@ -134,25 +134,30 @@ namespace GzManager.Tests
             return null;
         }
 
-        /// <summary>Chooses an item of the form's list, if given, then presses a button.</summary>
+        /// <summary>
+        /// Chooses an item of the form's list, if given, then presses a button: posted, so that a
+        /// message box it opens is answered too.
+        /// </summary>
         public static Action<Form> Press(string button, string choice = null)
         {
-            return form =>
+            return form => form.BeginInvoke((MethodInvoker)delegate
             {
                 if (choice != null)
                     Find<ComboBox>(form).SelectedItem = choice;
                 Find<Button>(form, button).PerformClick();
-            };
+            });
         }
 
         /// <summary>
         /// Runs action while a timer answers each modal form it opens: a message box is closed and
-        /// its text returned, any other form gets the next answer in turn.
+        /// its text returned, any other form gets the next answer in turn. After 30 seconds every
+        /// modal form is cancelled, so that a form left open fails the test instead of hanging it.
         /// </summary>
         public static List<string> Answer(Action action, params Action<Form>[] answers)
         {
             List<string> messages = new List<string>();
             HashSet<Form> seen = new HashSet<Form>();
+            DateTime deadline = DateTime.Now.AddSeconds(30);
             int next = 0;
             Timer timer = new Timer();
             timer.Interval = 50;
@@ -160,9 +165,16 @@ namespace GzManager.Tests
             {
                 foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
                 {
-                    if (!form.Visible || !form.Modal || !seen.Add(form))
+                    if (!form.Visible || !form.Modal)
                         continue;
-                    if (form.GetType().Name == "MessageBoxForm")
+                    if (DateTime.Now > deadline)
+                    {
+                        messages.Add("scaduto: " + form.Text);
+                        form.DialogResult = DialogResult.Cancel;
+                    }
+                    else if (!seen.Add(form))
+                        continue;
+                    else if (form.GetType().Name == "MessageBoxForm")
                     {
                         messages.Add((string)form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form));
                         form.DialogResult = DialogResult.OK;
