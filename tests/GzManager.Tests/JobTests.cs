@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -38,7 +39,7 @@ namespace GzManager.Tests
             return Field<StatusBar>(_form, "stBar").Panels.Cast<StatusBarPanel>().Select(panel => panel.Text).ToArray();
         }
 
-        private System.Collections.Generic.List<string> Open(string path, params Action<Form>[] answers)
+        private List<string> Open(string path, params Action<Form>[] answers)
         {
             Field<OpenFileDialog>(_form, "openFileDialog1").FileName = path;
             return Answer(() => Call(_form, "menuItemOpen_Click"), new Action<Form>[] { Press("Open") }.Concat(answers).ToArray());
@@ -156,7 +157,8 @@ namespace GzManager.Tests
                 Find<TextBox>(form).Text = "3";
                 Press("Stampa")(form);
             };
-            Answer(() => Call(_form, "btnPrintAdobe_Click"), threeCopies);
+            Assert.Equal(new[] { "Controllare che Acrobat Reader sia installato sul computer" },
+                Answer(() => Call(_form, "btnPrintAdobe_Click"), threeCopies));
 
             Assert.False(printerEnabled);
             Assert.Equal(new[] { "300", "300", "300" }, MergedPageSizes());
