@@ -71,7 +71,6 @@ namespace GzManager.Tests
                 {
                     byte[] data = (byte[])entries[i + 1];
                     TarEntry entry = TarEntry.CreateTarEntry((string)entries[i]);
-                    entry.TarHeader.Name = (string)entries[i];
                     entry.TarHeader.TypeFlag = data == null ? TarHeader.LF_DIR : TarHeader.LF_NORMAL;
                     entry.Size = data == null ? 0 : data.Length;
                     tar.PutNextEntry(entry);
