@@ -600,8 +600,10 @@ namespace GzManager
 			try
 				{
 				GzipHelper gzip = new GzipHelper();
-				// _gzipType is passed by ref and set by the check. The switch below branches on
-				// that value, not on the requested level.
+				// _gzipType is passed by ref and set by the check only on success. It starts as
+				// Complete, so an archive that fails the check takes the Complete case below,
+				// whatever was opened before. The switch branches on it, not on the requested level.
+				this._gzipType = GzipType.Complete;
 				ec = gzip.checkValidityGZip(pathToGzip, ref this._gzipType);
 				this._dataGzip    = gzip.DataGZip;
 				this._countFolder = gzip.CountFolder;				

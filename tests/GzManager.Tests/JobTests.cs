@@ -89,6 +89,17 @@ namespace GzManager.Tests
         }
 
         [Fact]
+        public void AnInvalidArchiveAfterASimpleOneGetsTheValidationMessage()
+        {
+            Open(Simple(_folder), Press("OK", "DDT"));
+            Assert.NotEmpty(Names());
+
+            Assert.Equal(new[] { "Errore, il file specificato non è conforme alle regole di validazione previste." },
+                Open(Write(_folder, "archivio_38_1.tgz", Customer("38"))));
+            Assert.Empty(Names());
+        }
+
+        [Fact]
         public void ChooseCustomerAgainListsTheOtherCustomer()
         {
             Open(Complete(_folder), Press("OK", "38"), Press("OK", "DDT"));
