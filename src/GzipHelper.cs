@@ -103,6 +103,7 @@ namespace GzManager
         public bool extractFiles(string pathToZip, string workingPath)
         {
             bool returnValue = true;
+            TarArchive tArchive = null;
 
             try
             {
@@ -114,7 +115,6 @@ namespace GzManager
                     return false;
                 }
 
-                TarArchive tArchive = null;
                 // The standard input stream is replaced on the next line and is never read.
                 Stream ostream = Console.OpenStandardInput();
                 ostream = File.OpenRead(pathToZip);
@@ -151,6 +151,7 @@ namespace GzManager
             {
                 returnValue = false;
                 utilityHelper.logApplication("extractFiles()\n" + ex.ToString());
+                if (tArchive != null) tArchive.CloseArchive();
             }
 
             return returnValue;
@@ -192,14 +193,16 @@ namespace GzManager
         }
 
         /// <summary>
-        /// Fills _dataGzip through the progress event that matches gzipType. Rows add to any
-        /// earlier rows, because _dataGzip and _count are never reset.
+        /// Fills _dataGzip through the progress event that matches gzipType. Rows add to the rows
+        /// already read; checkValidityGZip clears them before each archive. A listing that fails
+        /// part way, as on a truncated archive, is logged and thrown to the caller.
         /// </summary>
         private void listLevelGzip(string pathToZip, GzipType gzipType)
         {
+            TarArchive tArchive = null;
+
             try
             {
-                TarArchive tArchive = null;
                 Stream ostream = Console.OpenStandardInput();
                 ostream = File.OpenRead(pathToZip);
                 ostream = new GZipInputStream(ostream);
@@ -239,18 +242,23 @@ namespace GzManager
             catch (Exception ex)
             {
                 utilityHelper.logApplication("listLevelGzip()\n" + ex.ToString());
+                if (tArchive != null) tArchive.CloseArchive();
+                throw;
             }
         }
 
         /// <summary>
         /// The name must contain "sblocco_" in any case. For ".gz", every directory entry must
         /// contain the name of the first one, for example "a\", "a\b\" and "a\c\". For ".tgz", the
-        /// archive must hold 1 to 4 regular files. gzipType is set only on success.
+        /// archive must hold 1 to 4 regular files. gzipType is set only on success. Each call
+        /// starts with no rows, so one helper can check several archives.
         /// </summary>
         public ErrorCode checkValidityGZip(string pathToZip, ref GzipType gzipType)
         {
             int count  = 0;
             ErrorCode returnValue = ErrorCode.Ok;
+            _dataGzip = null;
+            _count = 0;
 
             try
             {
@@ -263,7 +271,8 @@ namespace GzManager
                     listLevelGzip(pathToZip, GzipType.Complete);
 
                     // If the archive has no entry of the wanted type, _dataGzip stays null and
-                    // this line throws. The exception is caught below and the result is BadLevel.
+                    // this line throws. That exception, like a failed listing, is caught below and
+                    // the result is BadLevel.
                     if (_dataGzip.GetLength(0) >= 1)
                     {
                         string testlevel = _dataGzip[0, 1];

@@ -24,6 +24,8 @@ namespace GzManager
         /// </summary>
         public static void concatPdf(string destFile, string[] args)
         {
+            FileStream output = null;
+
             try
             {
                 int i = 0;
@@ -34,7 +36,8 @@ namespace GzManager
                 int n = reader.NumberOfPages;
 
                 Document document = new Document(reader.GetPageSizeWithRotation(1));
-                PdfWriter writer = PdfWriter.GetInstance(document,new FileStream(destFile, FileMode.Create));
+                output = new FileStream(destFile, FileMode.Create);
+                PdfWriter writer = PdfWriter.GetInstance(document,output);
 
                 document.Open();
                 PdfContentByte cb = writer.DirectContent;
@@ -72,17 +75,27 @@ namespace GzManager
                     // copied, because n must hold the new page count.
                     if (i < args.Length)
                     {
+                        writer.FreeReader(reader);
+                        reader.Close();
                         reader = new PdfReader(args[i]);
                         n = reader.NumberOfPages;
                     }
                 }
-                // Any exception is logged and swallowed, so the caller cannot tell a partial or
-                // missing output file from a good one.
                 document.Close();
+                reader.Close();
             }
             catch(Exception ex)
             {
+                // Any exception is logged and thrown again, so the caller does not take a partial
+                // or missing output file for a good one.
                 utilityHelper.logApplication("concatPdf()\n" + ex.ToString());
+                throw;
+            }
+            finally
+            {
+                // Closing the document leaves the output stream open, which would lock the file
+                // against the next merge.
+                if (output != null) output.Close();
             }
         }
         #endregion

@@ -216,11 +216,16 @@ namespace GzManager
 
         private void btnPrint_Click(object sender, System.EventArgs e)
         {
-            if (cmbPrinter.Items.Count > 0)
+            // SelectedItem is null if no default printer matched an installed one. The user must
+            // then choose one, unless the choice is disabled and the printer is not used.
+            if (cmbPrinter.Items.Count > 0 && cmbPrinter.SelectedItem == null && this.EnablePrinter)
             {
-                // SelectedItem is null if no default printer matched an installed one, which makes
-                // ToString throw here.
-                PrinterSelected = cmbPrinter.SelectedItem.ToString();
+                MessageBox.Show("Selezionare una stampante!!","Avviso", 
+                MessageBoxButtons.OK,MessageBoxIcon.Warning);
+            }
+            else if (cmbPrinter.Items.Count > 0)
+            {
+                PrinterSelected = Convert.ToString(cmbPrinter.SelectedItem);
                 NumberOfCopies  = Convert.ToInt32(txtNumCopies.Text);
 
                 this.DialogResult = DialogResult.OK;

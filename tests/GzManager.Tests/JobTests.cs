@@ -153,6 +153,11 @@ namespace GzManager.Tests
                 Answer(() => Call(_form, "btnPrint_Click"), twoCopies));
 
             Assert.Equal(new[] { "595", "595", "300", "300" }, MergedPageSizes());
+
+            // A second print in the same folder writes merge.pdf again.
+            list.Items[0].Checked = false;
+            Answer(() => Call(_form, "btnPrint_Click"), Press("Stampa"));
+            Assert.Equal(new[] { "300" }, MergedPageSizes());
         }
 
         [Fact]

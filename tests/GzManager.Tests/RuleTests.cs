@@ -31,6 +31,15 @@ namespace GzManager.Tests
             yield return new object[] { "sblocco_38_5.tgz", Tgz("a_38.tar.gz", pdf, "b_38.tar.gz", pdf, "c_38.tar.gz", pdf, "d_38.tar.gz", pdf, "e_38.tar.gz", pdf), ErrorCode.BadLevel, GzipType.Complete };
             yield return new object[] { "sblocco_x.tgz", Tgz(), ErrorCode.BadLevel, GzipType.Complete };
             yield return new object[] { "archivio_38_1.tgz", Tgz("a_38.tar.gz", pdf), ErrorCode.BadFilename, GzipType.Complete };
+
+            // Random contents that gzip can't shrink, cut inside the second file's data: both entries
+            // are listed before the listing fails.
+            byte[] first = new byte[9000], second = new byte[9000];
+            Random random = new Random(1);
+            random.NextBytes(first);
+            random.NextBytes(second);
+            byte[] whole = Tgz("a_38.tar.gz", first, "b_38.tar.gz", second);
+            yield return new object[] { "sblocco_38_6.tgz", whole.Take(whole.Length * 3 / 4).ToArray(), ErrorCode.BadLevel, GzipType.Complete };
         }
 
         [Theory]
@@ -42,6 +51,19 @@ namespace GzManager.Tests
 
             Assert.Equal(expected, new GzipHelper().checkValidityGZip(Write(_folder, name, archive), ref gzipType));
             Assert.Equal(expectedType, gzipType);
+        }
+
+        [Fact]
+        public void CheckValidityGZipForgetsThePreviousArchive()
+        {
+            GzipHelper gzip = new GzipHelper();
+            GzipType gzipType = GzipType.Complete;
+            byte[] pdf = Pdf(PageSize.A4);
+
+            gzip.checkValidityGZip(Write(_folder, "sblocco_38_1.tgz", Tgz("a_38.tar.gz", pdf, "b_38.tar.gz", pdf, "c_38.tar.gz", pdf)), ref gzipType);
+
+            Assert.Equal(ErrorCode.Ok, gzip.checkValidityGZip(Write(_folder, "sblocco_38_2.tgz", Tgz("a_38.tar.gz", pdf, "b_38.tar.gz", pdf)), ref gzipType));
+            Assert.Equal(2, gzip.DataGZip.GetLength(0));
         }
 
         [Fact]
@@ -80,6 +102,17 @@ namespace GzManager.Tests
         }
 
         [Fact]
+        public void ConcatPdfFailsOnAnUnreadableFileAndReleasesTheOutput()
+        {
+            string merged = Path.Combine(_folder, "merge.pdf");
+
+            Assert.ThrowsAny<Exception>(() => PdfHelper.concatPdf(merged,
+                new[] { Write(_folder, "buono.pdf", Pdf(PageSize.A4)), Write(_folder, "rotto.pdf", System.Text.Encoding.ASCII.GetBytes("non un pdf")) }));
+
+            new FileStream(merged, FileMode.Create).Close();
+        }
+
+        [Fact]
         public void ColumnCompareSortsAscendingAndDescending()
         {
             ListViewItem a = new ListViewItem("a.pdf"), b = new ListViewItem("b.pdf");
@@ -113,6 +146,28 @@ namespace GzManager.Tests
                 Assert.Equal(new[] { "Inserire un valore numerico" }, Answer(() => dialog.ShowDialog(), emptyThenCancel));
                 Assert.Equal(DialogResult.Cancel, dialog.DialogResult);
             }
+        }
+
+        [Fact]
+        public void PrinterDialogAsksForAPrinterOnlyWhenOneCanBeChosen()
+        {
+            foreach (bool enablePrinter in new[] { true, false })
+                using (PrinterDialogForm dialog = new PrinterDialogForm())
+                {
+                    dialog.EnablePrinter = enablePrinter;
+                    Action<Form> noPrinterThenCancel = form => form.BeginInvoke((MethodInvoker)delegate
+                    {
+                        Find<ComboBox>(form).SelectedIndex = -1;
+                        Find<Button>(form, "Stampa").PerformClick();
+                        if (form.Visible)
+                            Find<Button>(form, "Annulla").PerformClick();
+                    });
+
+                    List<string> messages = Answer(() => dialog.ShowDialog(), noPrinterThenCancel);
+
+                    Assert.Equal(enablePrinter ? new[] { "Selezionare una stampante!!" } : new string[0], messages);
+                    Assert.Equal(enablePrinter ? DialogResult.Cancel : DialogResult.OK, dialog.DialogResult);
+                }
         }
     }
 }
