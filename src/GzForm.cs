@@ -710,6 +710,7 @@ namespace GzManager
 				}
 			catch (Exception e)
 				{
+				this.Cursor = Cursors.Default;
 				utilityHelper.logApplication("startWizard()\n" + e.ToString());
 				}
 			}
@@ -778,8 +779,8 @@ namespace GzManager
 			Graphics g = e.Graphics;
 			// The gradient is drawn inside a 1-pixel margin so the button's flat border stays
 			// visible.
-			System.Drawing.Drawing2D.LinearGradientBrush myBrush = new System.Drawing.Drawing2D.LinearGradientBrush(new Rectangle(1, 1, this.btnBar.Width - 3, this.btnBar.Height - 3), Color.AliceBlue, SystemColors.ActiveCaption, System.Drawing.Drawing2D.LinearGradientMode.Vertical);
-			g.FillRectangle(myBrush, 1, 1, this.btnBar.Width - 3, this.btnBar.Height - 3);
+			using (System.Drawing.Drawing2D.LinearGradientBrush myBrush = new System.Drawing.Drawing2D.LinearGradientBrush(new Rectangle(1, 1, this.btnBar.Width - 3, this.btnBar.Height - 3), Color.AliceBlue, SystemColors.ActiveCaption, System.Drawing.Drawing2D.LinearGradientMode.Vertical))
+				g.FillRectangle(myBrush, 1, 1, this.btnBar.Width - 3, this.btnBar.Height - 3);
 		}
 
 		/// <summary>
@@ -1171,14 +1172,17 @@ namespace GzManager
 
 							// The viewer is opened first and given up to 10 seconds to become idle
 							// before the printto request is sent. The process handle is kept so
-							// the viewer can be closed once printing is done.
+							// the viewer can be closed once printing is done. Start returns false
+							// when a viewer already running takes the file: no process is attached
+							// then, to wait for or to close.
 							Process myProcess = new Process();
 							myProcess.StartInfo.FileName = mergeFileName;
 							myProcess.StartInfo.CreateNoWindow = true;  
 							myProcess.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
 							myProcess.StartInfo.Verb = "Open";
-							myProcess.Start();
-							myProcess.WaitForInputIdle(10000);
+							bool viewerStarted = myProcess.Start();
+							if (viewerStarted)
+								myProcess.WaitForInputIdle(10000);
 
 							System.Diagnostics.ProcessStartInfo startInfo = new System.Diagnostics.ProcessStartInfo(mergeFileName);
 							startInfo.Verb = "printto";
@@ -1197,7 +1201,7 @@ namespace GzManager
 								MessageBoxButtons.OK, MessageBoxIcon.Information);
 
 							// The viewer is killed only if it is still running.
-							if (!myProcess.HasExited)
+							if (viewerStarted && !myProcess.HasExited)
 								{
 								myProcess.WaitForInputIdle(10000);
 								myProcess.Kill();			// chiudo acrobat reader

@@ -67,8 +67,7 @@ namespace GzManager
         Printing = 4,
         Warmup = 5,
         Stopped = 6,
-        printing = 7,
-        Offline = 8,
+        Offline = 7,
     }
 
     public enum StatusApp
@@ -332,11 +331,13 @@ namespace GzManager
             // message to the daily file. A failed file write throws ApplicationException.
             string logWhenTracking  = string.Format("Contesto:{0} {1}", MessageLog, DateTime.Now.ToString());
 
-            EventLog dLog = new EventLog("Application", ".", Application.ProductName);
-            dLog.WriteEntry(message, EventLogEntryType.Error);
+            using (EventLog dLog = new EventLog("Application", ".", Application.ProductName))
+                dLog.WriteEntry(message, EventLogEntryType.Error);
 
-            appendToFileText(getLogFileName(), logWhenTracking, "");
-            appendToFileText(getLogFileName(), message, "");
+            // The source names the event log entry written if the file write fails; it may not
+            // be empty.
+            appendToFileText(getLogFileName(), logWhenTracking, Application.ProductName);
+            appendToFileText(getLogFileName(), message, Application.ProductName);
         }
         #endregion
 
@@ -394,9 +395,8 @@ namespace GzManager
         {
             try
             {
-                StreamWriter sw = File.AppendText(pathFile);
-                sw.WriteLine(dataToAppend);
-                sw.Close();
+                using (StreamWriter sw = File.AppendText(pathFile))
+                    sw.WriteLine(dataToAppend);
             }
             catch (Exception ex)
             {
@@ -570,11 +570,12 @@ namespace GzManager
 
             string f_sql_prn = "SELECT * FROM Win32_PrintJob";
 
-            ManagementObjectSearcher mos_prn = new ManagementObjectSearcher(f_sql_prn);
-
-            ManagementObjectCollection printJobCollection = mos_prn.Get();
-
+            // The searcher, the collection and each job hold WMI objects until disposed; a print
+            // wait polls this up to 100 times.
+            using (ManagementObjectSearcher mos_prn = new ManagementObjectSearcher(f_sql_prn))
+            using (ManagementObjectCollection printJobCollection = mos_prn.Get())
             foreach (ManagementObject printJob in printJobCollection)
+            using (printJob)
             {
                 string printerNameJobpart1 = printJob.Properties["Name"].Value.ToString();
                 string printerNameJob = printerNameJobpart1.Split(Convert.ToChar(","))[0];
