@@ -344,7 +344,7 @@ namespace GzManager
 			this.tlbMain.Size = new System.Drawing.Size(624, 32);
 			this.tlbMain.TabIndex = 0;
 			this.tlbMain.TextAlign = System.Windows.Forms.ToolBarTextAlign.Right;
-			this.tlbMain.ButtonClick += new System.Windows.Forms.ToolBarButtonClickEventHandler(this.toolBar1_ButtonClick);
+			this.tlbMain.ButtonClick += new System.Windows.Forms.ToolBarButtonClickEventHandler(this.tlbMain_ButtonClick);
 			// 
 			// tlbOpen
 			// 
@@ -715,8 +715,8 @@ namespace GzManager
 				}
 			}
 
-		//Evento apri file
-		private void toolBar1_ButtonClick(object sender, System.Windows.Forms.ToolBarButtonClickEventArgs e)
+		//Evento pulsanti toolbar
+		private void tlbMain_ButtonClick(object sender, System.Windows.Forms.ToolBarButtonClickEventArgs e)
 		{
 			// The toolbar is dispatched on button Text, so these strings must match the texts set
 			// in InitializeComponent exactly.

@@ -221,7 +221,7 @@ namespace GzManager.Tests
         public void ExitFromTheToolbarClosesTheForm()
         {
             ToolBar toolbar = Field<ToolBar>(_form, "tlbMain");
-            Call(_form, "toolBar1_ButtonClick", toolbar, new ToolBarButtonClickEventArgs(toolbar.Buttons[3]));
+            Call(_form, "tlbMain_ButtonClick", toolbar, new ToolBarButtonClickEventArgs(toolbar.Buttons[3]));
             Assert.True(_form.IsDisposed);
         }
     }
