@@ -115,9 +115,7 @@ namespace GzManager
                     return false;
                 }
 
-                // The standard input stream is replaced on the next line and is never read.
-                Stream ostream = Console.OpenStandardInput();
-                ostream = File.OpenRead(pathToZip);
+                Stream ostream = File.OpenRead(pathToZip);
                 ostream = new GZipInputStream(ostream);
                 // 20 is the blocking factor passed to SharpZipLib, the number of 512-byte records
                 // per block.
@@ -203,8 +201,7 @@ namespace GzManager
 
             try
             {
-                Stream ostream = Console.OpenStandardInput();
-                ostream = File.OpenRead(pathToZip);
+                Stream ostream = File.OpenRead(pathToZip);
                 ostream = new GZipInputStream(ostream);
                 tArchive = TarArchive.CreateInputTarArchive(ostream, 20);
 
