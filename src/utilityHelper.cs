@@ -555,10 +555,7 @@ namespace GzManager
             {
                 printer.Get();
 
-                PrinterStatus printStat = (PrinterStatus)
-                    Convert.ToInt32(printer.Properties["PrinterStatus"].Value);
-
-                ps = printStat;
+                ps = (PrinterStatus)Convert.ToInt32(printer.Properties["PrinterStatus"].Value);
             }
             return ps;
         }
