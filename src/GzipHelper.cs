@@ -117,9 +117,7 @@ namespace GzManager
 
                 Stream ostream = File.OpenRead(pathToZip);
                 ostream = new GZipInputStream(ostream);
-                // 20 is the blocking factor passed to SharpZipLib, the number of 512-byte records
-                // per block.
-                tArchive = TarArchive.CreateInputTarArchive(ostream, 20);
+                tArchive = TarArchive.CreateInputTarArchive(ostream, TarBuffer.DefaultBlockFactor);
                
                 bool keepOldFiles = false;
                 bool asciiTranslate = false;
@@ -203,7 +201,7 @@ namespace GzManager
             {
                 Stream ostream = File.OpenRead(pathToZip);
                 ostream = new GZipInputStream(ostream);
-                tArchive = TarArchive.CreateInputTarArchive(ostream, 20);
+                tArchive = TarArchive.CreateInputTarArchive(ostream, TarBuffer.DefaultBlockFactor);
 
                 bool keepOldFiles = false;
                 bool asciiTranslate = false;
