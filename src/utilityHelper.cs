@@ -121,20 +121,20 @@ namespace GzManager
 
                 StringCollection jobCollection = getPrintJobsCollection(printerName);
 
-                int isDeleteJob = jobWaiting;
+                int jobState = jobWaiting;
 
                 int count = 0;
 
-                while ((isDeleteJob == jobWaiting ||
-                           isDeleteJob == jobInQueue) && count < 100)
+                while ((jobState == jobWaiting ||
+                           jobState == jobInQueue) && count < 100)
                 {
                     count++;
 
                     // jobInQueue is cleared at the start of each pass; the loop ends on the first
                     // poll where the file is not first in the queue.
-                    if (isDeleteJob == jobInQueue)
+                    if (jobState == jobInQueue)
                     {
-                        isDeleteJob = 0;
+                        jobState = 0;
                     }
 
                     Thread.Sleep(500);
@@ -148,14 +148,14 @@ namespace GzManager
                             break;
                         }
 
-                        isDeleteJob = jobInQueue;
+                        jobState = jobInQueue;
                         break;
                     }
 
                     jobCollection = getPrintJobsCollection(printerName);
                 }
 
-                logApplication("waitingPrint()"  + "\n status:" + isDeleteJob.ToString());
+                logApplication("waitingPrint()"  + "\n status:" + jobState.ToString());
 
                 //KILL ACROBAT
                 WaitKillProcessAdobe(printedFile);
@@ -574,8 +574,8 @@ namespace GzManager
             foreach (ManagementObject printJob in printJobCollection)
             using (printJob)
             {
-                string printerNameJobpart1 = printJob.Properties["Name"].Value.ToString();
-                string printerNameJob = printerNameJobpart1.Split(Convert.ToChar(","))[0];
+                string jobName = printJob.Properties["Name"].Value.ToString();
+                string printerNameJob = jobName.Split(Convert.ToChar(","))[0];
                 string documentName = printJob.Properties["Document"].Value.ToString();
 
                 if (string.Compare(printerNameJob, printerName, true) == 0)
